@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security;
+using Microsoft.VisualBasic;
 using Microsoft.Win32;
 
 namespace SayTheTime;
@@ -17,6 +18,8 @@ namespace SayTheTime;
 // Mark's voice token is stored outside the legacy SAPI voice list.
 internal sealed class SpeechService : IDisposable
 {
+    public const string MarkVoiceId = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Speech_OneCore\Voices\Tokens\MSTTS_V110_enUS_MarkM";
+
     private object _voice;
 
     public IReadOnlyList<VoiceChoice> GetVoices()
@@ -56,7 +59,7 @@ internal sealed class SpeechService : IDisposable
         {
             using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Speech_OneCore\Voices\Tokens\MSTTS_V110_enUS_MarkM");
             if (key is null) return;
-            var id = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Speech_OneCore\Voices\Tokens\MSTTS_V110_enUS_MarkM";
+            var id = MarkVoiceId;
             // The comparison ignores case, so a legacy entry for the same token path in any casing
             // keeps Mark from appearing twice.
             if (result.Any(v => string.Equals(v.Id, id, StringComparison.OrdinalIgnoreCase))) return;
@@ -115,12 +118,10 @@ internal sealed class SpeechService : IDisposable
 
     private static void SetOneCoreVoice(dynamic voice, string id)
     {
-        var tokenType = Type.GetTypeFromProgID("SAPI.SpObjectToken")
-                        ?? throw new InvalidOperationException("Windows speech voice tokens are unavailable.");
         object token = null;
         try
         {
-            token = Activator.CreateInstance(tokenType)
+            token = Interaction.CreateObject("SAPI.SpObjectToken")
                     ?? throw new InvalidOperationException("Could not open the Microsoft Mark voice token.");
             dynamic tokenObject = token;
             tokenObject.SetId(id);
@@ -133,9 +134,7 @@ internal sealed class SpeechService : IDisposable
     {
         // The cached instance is returned, so a voice chosen by Speak stays set across calls.
         if (_voice is not null) return _voice;
-        var voiceType = Type.GetTypeFromProgID("SAPI.SpVoice")
-                        ?? throw new InvalidOperationException("Windows Speech API (SAPI) is unavailable.");
-        _voice = Activator.CreateInstance(voiceType)
+        _voice = Interaction.CreateObject("SAPI.SpVoice")
                  ?? throw new InvalidOperationException("Could not start the Windows speech engine.");
         return _voice;
     }
