@@ -59,11 +59,10 @@ internal sealed class SpeechService : IDisposable
         {
             using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Speech_OneCore\Voices\Tokens\MSTTS_V110_enUS_MarkM");
             if (key is null) return;
-            var id = MarkVoiceId;
             // The comparison ignores case, so a legacy entry for the same token path in any casing
             // keeps Mark from appearing twice.
-            if (result.Any(v => string.Equals(v.Id, id, StringComparison.OrdinalIgnoreCase))) return;
-            result.Add(new VoiceChoice(id, "Microsoft Mark"));
+            if (result.Any(v => string.Equals(v.Id, MarkVoiceId, StringComparison.OrdinalIgnoreCase))) return;
+            result.Add(new VoiceChoice(MarkVoiceId, "Microsoft Mark"));
         }
         catch (SecurityException) { }
     }
