@@ -60,7 +60,7 @@ internal static class StartupRegistration
         {
             // Package.Current throws when there is no package identity, so either caught exception
             // means an unpackaged run.
-            return Windows.ApplicationModel.Package.Current is not null;
+            return Package.Current is not null;
         }
         catch (InvalidOperationException)
         {
