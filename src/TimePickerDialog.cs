@@ -13,8 +13,8 @@ internal sealed class TimePickerDialog : Form
     private readonly PictureBox logo;
     private readonly TextBox hour = new TextBox();
     private readonly TextBox minute = new TextBox();
-    private readonly Label preview = new Label();
-    private readonly Label validation = new Label();
+    private readonly Label preview;
+    private readonly Label validation;
     private readonly RoundedButton[] minuteChips = new RoundedButton[4];
     private readonly int[] quickMinutes = new[] { 0, 15, 30, 45 };
 
@@ -289,7 +289,7 @@ internal sealed class TimePickerDialog : Form
         int modulus = target < 0 ? 24 : 60;
         int maximum = modulus - 1;
         int current = int.TryParse(box.Text, out var parsed) ? Math.Clamp(parsed, 0, maximum) : 0;
-        box.Text = (((current + delta) + modulus) % modulus).ToString("00");
+        box.Text = ((current + delta + modulus) % modulus).ToString("00");
         // The value is selected so the next typed digits replace it.
         box.SelectAll();
         box.Focus();
